@@ -94,9 +94,9 @@ public static class Player
 
     static void Show(Text text, string content)
     {
-        if (string.IsNullOrEmpty(content) || shown.TryGetValue(text, out string last) && last == content) return;
-        Out.WriteLine(text.gameObject.name + ": " + content?.Replace("\n", " "));
+        if (shown.TryGetValue(text, out string last) && last == content) return;
         shown[text] = content;
+        if (!string.IsNullOrEmpty(content)) Out.WriteLine(text.gameObject.name + ": " + content.Replace("\n", " "));
     }
 
     static string Path(Transform t) => t.parent == null ? t.gameObject.name : Path(t.parent) + "/" + t.gameObject.name;
