@@ -15,7 +15,7 @@ public static class Player
     static Dictionary<string, bool> active = new Dictionary<string, bool>();
     static Dictionary<Text, string> shown = new Dictionary<Text, string>();
     static Dictionary<Text, (string text, float since)> held = new Dictionary<Text, (string, float)>();
-    static bool sceneChanged, fresh;
+    static bool fresh;
 
     static void Main()
     {
@@ -39,7 +39,7 @@ public static class Player
         }
         else
         {
-            var handler = Host.All().SelectMany(o => o.GetComponents<Component>()).OfType<MonoBehaviour>()
+            var handler = Host.Behaviours()
                 .Select(b => (b, m: b.GetType().GetMethod(command, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly, System.Type.EmptyTypes)))
                 .FirstOrDefault(h => h.m != null && !h.m.IsGenericMethod);
             if (handler.m == null)
@@ -75,11 +75,6 @@ public static class Player
     // Prints a Text's content when it is replaced after standing half a second, and at the end of a command.
     static void Texts(bool end)
     {
-        if (sceneChanged)
-        {
-            sceneChanged = false;
-            Out.WriteLine(SceneManager.Current);
-        }
         foreach (var text in Host.All().Select(o => o.GetComponent<Text>()).Where(t => t != null))
         {
             held.TryGetValue(text, out var h);
@@ -127,7 +122,8 @@ public static class Player
         held.Clear();
         shown.Clear();
         active.Clear();
-        sceneChanged = fresh = true;
+        Out.WriteLine(scene);
+        fresh = true;
         switch (scene)
         {
             case "Title":
@@ -172,7 +168,7 @@ public static class Player
                 break;
         }
         Obj("Main Camera", null, true, typeof(Camera), typeof(MainCamera));
-        foreach (var c in Host.All().SelectMany(o => o.GetComponents<Component>()).Where(c => c.GetType().Assembly == typeof(Player).Assembly).ToList())
+        foreach (var c in Host.Behaviours().Where(c => c.GetType().Assembly == typeof(Player).Assembly))
             Fill(c);
         foreach (var o in Host.All()) active[Path(o.transform)] = o.activeSelf;
     }

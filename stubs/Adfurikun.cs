@@ -5,9 +5,7 @@ public class AdfurikunMovieInterstitialUtility : MonoBehaviour
 {
     public enum ADF_MovieStatus { AD_LOAD_FINISH, AD_LOAD_ERROR, AD_MOVIE_FINISH, AD_DISMISS, AD_REWARD }
 
-    GameObject srcObject;
-
-    public void setMovieInterstitialSrcObject(GameObject obj) { srcObject = obj; }
+    public void setMovieInterstitialSrcObject(GameObject obj) { }
 
     public void initializeMovieInterstitial() { }
 

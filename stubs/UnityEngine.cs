@@ -32,13 +32,15 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> All() => Roots.ToList().SelectMany(r => r.transform.Tree()).Select(t => t.gameObject);
 
+        public static List<MonoBehaviour> Behaviours() => All().SelectMany(o => o.Components).OfType<MonoBehaviour>().ToList();
+
         public static void Frame()
         {
             Time += Step;
             ClickThisFrame = Clicked;
             Clicked = false;
             var coroutines = Coroutines.ToList();
-            foreach (var b in All().SelectMany(o => o.Components).OfType<MonoBehaviour>().ToList())
+            foreach (var b in Behaviours())
             {
                 if (!b.gameObject.activeInHierarchy) continue;
                 if (!b.Started)
@@ -50,7 +52,7 @@ namespace UnityEngine
             }
             foreach (var c in coroutines)
             {
-                if (Coroutines.Contains(c) && c.Ready()) c.Resume();
+                if (c.Ready()) c.Resume();
             }
             ClickThisFrame = false;
             if (Pending != null) Load();
@@ -64,7 +66,7 @@ namespace UnityEngine
             Roots.Clear();
             SceneManager.Current = scene;
             BuildScene(scene);
-            foreach (var b in All().SelectMany(o => o.Components).OfType<MonoBehaviour>().ToList()) b.Call("Awake");
+            foreach (var b in Behaviours()) b.Call("Awake");
             if (PendingOperation != null)
             {
                 PendingOperation.progress = 1f;
@@ -102,8 +104,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => Components.OfType<T>().FirstOrDefault();
-
-        public T[] GetComponents<T>() => Components.OfType<T>().ToArray();
 
         public static GameObject Find(string name) => Host.All().FirstOrDefault(o => o.name == name);
     }
@@ -159,7 +159,7 @@ namespace UnityEngine
 
         public void StartCoroutine(string methodName)
         {
-            var c = new Coroutine { Owner = this, Routine = (IEnumerator)Call(methodName) };
+            var c = new Coroutine { Routine = (IEnumerator)Call(methodName) };
             Host.Coroutines.Add(c);
             c.Resume();
         }
@@ -167,7 +167,6 @@ namespace UnityEngine
 
     public class Coroutine
     {
-        internal MonoBehaviour Owner;
         internal IEnumerator Routine;
         float until;
 

@@ -8,13 +8,15 @@ using Xunit;
 // Each test plays through the console player: its scene builders, its frame loop and typed commands.
 public class GameTests
 {
-    static string Send(params string[] commands)
+    static string Capture(System.Action play)
     {
         var output = new StringWriter();
         Player.Out = output;
-        foreach (var c in commands) Player.Command(c);
+        play();
         return output.ToString();
     }
+
+    static string Send(params string[] commands) => Capture(() => { foreach (var c in commands) Player.Command(c); });
 
     static string NewGame(string saveJson = null)
     {
@@ -24,17 +26,14 @@ public class GameTests
             Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "SaveFile"));
             File.WriteAllText(SaveFile(), saveJson);
         }
-        var output = new StringWriter();
-        Player.Out = output;
-        Player.Start();
-        return output.ToString();
+        return Capture(Player.Start);
     }
 
     static string SaveFile() => Path.Combine(Application.persistentDataPath, "SaveFile", "SaveDate.json");
 
     static GameObject Child(string path) => GameObject.Find(SceneManager.Current).transform.Find(path).gameObject;
 
-    // A level-30 hero walks dungeon 1 until a battle starts, which is then fought against the given enemy.
+    // A level-30 hero walks the dungeon (1 unless named) until a battle starts, which is then fought against the given enemy.
     static void Fight(int enemy, int dungeon = 1)
     {
         NewGame();
