@@ -38,7 +38,7 @@ public class Dungeon : MonoBehaviour
 
         //マップ構成
         int i = 0;
-        System.Random only = new System.Random();
+        System.Random random = new System.Random();
         int j = 1;
         int k = int.Parse(Database.DDatas[Adventure.DSelect][j]);
         for (i = 0; i < Leng; i++)
@@ -69,10 +69,10 @@ public class Dungeon : MonoBehaviour
         //いい感じにシャッフルしていく
         for (i = 0; i < Leng - 2; i++)
         {
-            int Temp_1 = only.Next(i, Leng - 2);
-            int Temp_2 = Encounter[Temp_1];
-            Encounter[Temp_1] = Encounter[i];
-            Encounter[i] = Temp_2;
+            int swapIndex = random.Next(i, Leng - 2);
+            int temp = Encounter[swapIndex];
+            Encounter[swapIndex] = Encounter[i];
+            Encounter[i] = temp;
         }
 
         audioSource.Play();
@@ -217,11 +217,10 @@ public class Dungeon : MonoBehaviour
         {
             //空箱/戦闘/回復
             case 1:
-                int Get = 0;
-                Get = 15 * Adventure.DSelect - 5;
-                Get = (int)(Get * UnityEngine.Random.Range(0.8f, 1.2f));
-                dungeondrop.text = string.Empty + Get + "G到手！";
-                Save.sa.money += Get;
+                int gold = 15 * Adventure.DSelect - 5;
+                gold = (int)(gold * UnityEngine.Random.Range(0.8f, 1.2f));
+                dungeondrop.text = gold + "G到手！";
+                Save.sa.money += gold;
                 Save.sa.money = Mathf.Clamp(Save.sa.money, 0, 9999);
                 audioSource.PlayOneShot(SE[2]);
                 break;
