@@ -49,7 +49,7 @@ public class Adventure : MonoBehaviour
 
         audioSource.PlayOneShot(SE);
 
-        Map.text = "" + Database.TDatas[0][DSelect];
+        Map.text = Database.TDatas[0][DSelect];
         transform.Find("Adventure/決定").gameObject.SetActive(true);
     }
     public void OnMove1()

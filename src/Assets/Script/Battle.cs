@@ -54,8 +54,7 @@ public class Battle : MonoBehaviour
         for (int i=0;i<6;i++){
             if (int.Parse(Database.SDatas[Save.sa.Level][i]) > 0)
             {
-                string str = "Skill/" + (i + 1);
-                transform.Find(str).gameObject.SetActive(int.Parse(Database.SDatas[Save.sa.Level][0]) > 0);
+                transform.Find("Skill/" + (i + 1)).gameObject.SetActive(int.Parse(Database.SDatas[Save.sa.Level][0]) > 0);
                 Skill[i].text = Status.skill[i] + "回";
             }
         }
@@ -96,7 +95,7 @@ public class Battle : MonoBehaviour
 
         audioSource.PlayOneShot(BSE[0]);
         transform.Find("Skill/決定").gameObject.SetActive(true);
-        Battletxt.text = "" + Database.TDatas[1][Select];
+        Battletxt.text = Database.TDatas[1][Select];
     }
     public void OnDo()
     {

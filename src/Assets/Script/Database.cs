@@ -18,7 +18,7 @@ public class Database : MonoBehaviour {
     {
         DataFile = "Buki";
 
-        DataLoad = Resources.Load(""+DataFile) as TextAsset;
+        DataLoad = Resources.Load(DataFile) as TextAsset;
         StringReader sr = new StringReader(DataLoad.text);
         while (sr.Peek() > -1)
         {
@@ -30,7 +30,7 @@ public class Database : MonoBehaviour {
          
         DataFile = "Dungeon";
 
-        DataLoad = Resources.Load("" + DataFile) as TextAsset;
+        DataLoad = Resources.Load(DataFile) as TextAsset;
         sr = new StringReader(DataLoad.text);
         while (sr.Peek() > -1)
         {
@@ -42,7 +42,7 @@ public class Database : MonoBehaviour {
 
         DataFile = "Enemy";
 
-        DataLoad = Resources.Load("" + DataFile) as TextAsset;
+        DataLoad = Resources.Load(DataFile) as TextAsset;
         sr = new StringReader(DataLoad.text);
         while (sr.Peek() > -1)
         {
@@ -53,7 +53,7 @@ public class Database : MonoBehaviour {
 
         DataFile = "Skill";
 
-        DataLoad = Resources.Load("" + DataFile) as TextAsset;
+        DataLoad = Resources.Load(DataFile) as TextAsset;
         sr = new StringReader(DataLoad.text);
         while (sr.Peek() > -1)
         {
@@ -64,7 +64,7 @@ public class Database : MonoBehaviour {
 
         DataFile = "Text";
 
-        DataLoad = Resources.Load("" + DataFile) as TextAsset;
+        DataLoad = Resources.Load(DataFile) as TextAsset;
         sr = new StringReader(DataLoad.text);
         while (sr.Peek() > -1)
         {

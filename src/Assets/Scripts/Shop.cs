@@ -22,7 +22,7 @@ public class Shop : MonoBehaviour
         {
             if(Save.sa.weapon[i] < 6)
             {
-                pricetxt[i].text = Database.BDatas[0][Save.sa.weapon[i]+1].ToString();
+                pricetxt[i].text = Database.BDatas[0][Save.sa.weapon[i]+1];
             }
             else
             {

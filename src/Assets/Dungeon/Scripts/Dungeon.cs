@@ -368,7 +368,7 @@ public class Dungeon : MonoBehaviour
 
     void Update()
     {
-        dungeonroot.text = string.Empty + root + "m";
+        dungeonroot.text = root + "m";
         heel.text = "回復　" + Status.skill[1];
 
         status.text = "Lv" + Save.sa.Level + "　HP" + Save.sa.status[0] + "　" + Save.sa.money + "G";
