@@ -19,7 +19,7 @@ public class Battle : MonoBehaviour
     int DEF;
     int DMG;
     bool Guard;
-    bool trun = true;
+    bool turn = true;
     int EnemySkill;
     int[] PState=new int[2];
     int[] EState = new int[2];
@@ -124,7 +124,7 @@ public class Battle : MonoBehaviour
     }
     IEnumerator Atack()
     {
-        if (trun)
+        if (turn)
         {
             Battletxt.text = "你发动了攻击！";
             ATK = Save.sa.Level + int.Parse(Database.BDatas[1][Save.sa.weapon[0]]);
@@ -142,7 +142,7 @@ public class Battle : MonoBehaviour
     IEnumerator Fire()
     {
         audioSource.PlayOneShot(BSE[2]);
-        if (trun){
+        if (turn){
             Battletxt.text = "你施放了火焰魔法！";
             ATK = Save.sa.Level + int.Parse(Database.BDatas[1][Save.sa.weapon[0]]) + 4;
             DEF = int.Parse(Database.EDatas[Dungeon.EnemyNo][3]);
@@ -154,10 +154,10 @@ public class Battle : MonoBehaviour
         }
         yield return new WaitForSeconds(1.0f);
 
-        if (trun & EState[0] == 2 || !trun & PState[0] == 2) {
+        if (turn & EState[0] == 2 || !turn & PState[0] == 2) {
             Battletxt.text = Battletxt.text + "\n但被光之壁挡住了！";
             yield return new WaitForSeconds(1.0f);
-            TrunChange();
+            TurnChange();
         } else {
             StartCoroutine("Damage");
         }
@@ -172,7 +172,7 @@ public class Battle : MonoBehaviour
         Battletxt.text = Battletxt.text + "\n你的体力恢复了！";
         Save.sa.status[0] = Save.sa.status[1];
         yield return new WaitForSeconds(0.6f);
-        TrunChange();
+        TurnChange();
     }
     IEnumerator Boost()
     {
@@ -186,12 +186,12 @@ public class Battle : MonoBehaviour
         transform.Find("自分ステート").gameObject.SetActive(true);
         audioSource.PlayOneShot(BSE[4]);
         yield return new WaitForSeconds(0.8f);
-        TrunChange();
+        TurnChange();
     }
     IEnumerator Barrier()
     {
         audioSource.PlayOneShot(BSE[2]);
-        if (trun){
+        if (turn){
             Battletxt.text = "你施放了光之壁！";
             yield return new WaitForSeconds(1.0f);
             Battletxt.text = Battletxt.text + "\n该屏障能抵御魔法攻击！";
@@ -215,37 +215,37 @@ public class Battle : MonoBehaviour
             yield return new WaitForSeconds(0.8f);
             Enemy.GetComponent<SpriteRenderer>().color = new Color(255.0f, 255.0f, 255.0f, 1.0f);
         }
-        TrunChange();
+        TurnChange();
     }
     IEnumerator Death()
     {
         audioSource.PlayOneShot(BSE[2]);
         Battletxt.text = "你施放了即死魔法！";
         yield return new WaitForSeconds(1.0f);
-        if (trun & EState[0] == 2 || !trun & PState[0] == 2)
+        if (turn & EState[0] == 2 || !turn & PState[0] == 2)
         {
             Battletxt.text = Battletxt.text + "\n但被光之壁挡住了！";
             yield return new WaitForSeconds(1.0f);
-            TrunChange();
+            TurnChange();
         }
         else if (int.Parse(Database.EDatas[Dungeon.EnemyNo][4]) == 1){
             Battletxt.text = Battletxt.text + "\n" + Database.EDatas[Dungeon.EnemyNo][0] + "似乎不吃这招，被免疫了";
             yield return new WaitForSeconds(0.8f);
-            TrunChange();
+            TurnChange();
         }
         else{
             Battletxt.text = Battletxt.text + "\n" + Database.EDatas[Dungeon.EnemyNo][0] + "被你秒杀了！";
             audioSource.PlayOneShot(BSE[1]);
             HP = 0;
             yield return new WaitForSeconds(0.8f);
-            TrunChange();
+            TurnChange();
         }
     }
 
     IEnumerator Flare()
     {
         audioSource.PlayOneShot(BSE[2]);
-        if (trun){
+        if (turn){
             Battletxt.text = "你施放了核爆术！";
             ATK = Save.sa.Level + int.Parse(Database.BDatas[1][Save.sa.weapon[0]]) + 10;
             DEF = int.Parse(Database.EDatas[Dungeon.EnemyNo][3]);
@@ -256,11 +256,11 @@ public class Battle : MonoBehaviour
             DEF = Save.sa.Level + int.Parse(Database.BDatas[1][Save.sa.weapon[1]]);
         }
         yield return new WaitForSeconds(1.0f);
-        if (trun & EState[0] == 2 || !trun & PState[0] == 2)
+        if (turn & EState[0] == 2 || !turn & PState[0] == 2)
         {
             Battletxt.text = Battletxt.text + "\n但被光之壁挡住了！";
             yield return new WaitForSeconds(1.0f);
-            TrunChange();
+            TurnChange();
         }
         else
         {
@@ -280,16 +280,16 @@ public class Battle : MonoBehaviour
         EStateImag.sprite = State[2];
         transform.Find("敵ステート").gameObject.SetActive(true);
         yield return new WaitForSeconds(1.2f);
-        TrunChange();
+        TurnChange();
     }
     IEnumerator Damage()
     {
         audioSource.PlayOneShot(BSE[1]);
-        if (PState[0] == 1 && trun){
+        if (PState[0] == 1 && turn){
             ATK = ATK + 4;
         }
         ATK = ATK*4;
-        if (PState[0] == 1 && !trun){
+        if (PState[0] == 1 && !turn){
             DEF = DEF + 4;
         }
         DEF = DEF*2;
@@ -297,14 +297,14 @@ public class Battle : MonoBehaviour
         DMG = (int)(DMG * Random.Range(0.9f,1.1f));
         DMG = Mathf.Clamp(DMG, 1, 999);
 
-        if (!trun && Guard){
+        if (!turn && Guard){
             DMG = DMG / 4;
         }
 
-        if (!trun && EState[0] == 3){
+        if (!turn && EState[0] == 3){
             DMG = DMG * 2;
         }
-        if (trun){
+        if (turn){
             HP -= DMG;
             Battletxt.text = Battletxt.text + "\n" + Database.EDatas[Dungeon.EnemyNo][0] + "受到了\n" + DMG + "点伤害！";
             for (int i = 0; i < 6; i++)
@@ -324,9 +324,9 @@ public class Battle : MonoBehaviour
         }
 
         yield return new WaitForSeconds(0.3f);
-        TrunChange();
+        TurnChange();
     }
-    public void TrunChange()
+    public void TurnChange()
     {
         Battletxt.text = string.Empty;
         if (Save.sa.status[0]<=0)
@@ -343,9 +343,9 @@ public class Battle : MonoBehaviour
             transform.Find("敵ステート").gameObject.SetActive(false);
             GameObject.Find("Dungeon").GetComponent<Dungeon>().StartCoroutine("Win");
         }
-        else if (trun)
+        else if (turn)
         {
-            trun = false;
+            turn = false;
             PState[1]--;
             if (Database.EDatas[Dungeon.EnemyNo][7 + EnemySkill] == string.Empty)
             {
@@ -354,8 +354,8 @@ public class Battle : MonoBehaviour
             StartCoroutine(Database.EDatas[Dungeon.EnemyNo][7 + EnemySkill]);
             EnemySkill++;
         }
-        else if (!trun){
-            trun = true;
+        else if (!turn){
+            turn = true;
             EState[1]--;
             if (EState[1] <= 0)
             {
@@ -385,7 +385,7 @@ public class Battle : MonoBehaviour
         Battletxt.text = "勇者进行了防御！";
         Guard = true;
         yield return new WaitForSeconds(1.0f);
-        TrunChange();
+        TurnChange();
     }
     // Update is called once per frame
     void Update()

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class Story : MonoBehaviour
 {
     public Text story;
-    int StoryMoad;
+    int StoryMode;
     public AudioSource audioSource;
     public AudioClip SE;
     // Start is called before the first frame update
@@ -18,7 +18,7 @@ public class Story : MonoBehaviour
     }
     void StoryPlay()
     {
-        switch(StoryMoad)
+        switch(StoryMode)
         {
             case 0:
                 story.text = "这是一个剑与魔法的世界";
@@ -38,7 +38,7 @@ public class Story : MonoBehaviour
     public void OnStory()
     {
         audioSource.PlayOneShot(SE);
-        StoryMoad++;
+        StoryMode++;
         StoryPlay();
     }
     // Update is called once per frame
